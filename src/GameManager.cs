@@ -429,6 +429,11 @@ public class GameManager : MonoBehaviour {
     /// </summary>
     IEnumerator Signals(int lightCode /*0 = sol|1=sag|2=dort*/)
     {
+        // A switch from another signal may have stopped its routine with its lamps lit.
+        Car.Back_LeftSignal.SetActive(false);
+        Car.Back_RightSignal.SetActive(false);
+        Car.Front_LeftSignal.SetActive(false);
+        Car.Front_RightSignal.SetActive(false);
         // Always begins in the lit phase so a press shows at once.
         isLightOpen = true;
         signals_source.Play();

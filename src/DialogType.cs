@@ -1,0 +1,8 @@
+/// <summary>
+/// The menu's dialogs.
+/// </summary>
+public enum DialogType
+{
+    About,
+    Exit
+}
