@@ -1,6 +1,7 @@
 // The host's part that Unity's editor and player do for the game: builds the Menu and Game scenes
 // and the Player prefab as the editor holds them, loads Menu, then plays typed commands.
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using System.Reflection;
@@ -37,7 +38,7 @@ public static class Program
     {
         string[] w = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
         float F(int i) => float.Parse(w[i], CultureInfo.InvariantCulture);
-        Car_Features car = GameManager.instance ? GameManager.instance.Car : null;
+        RCC_CarControllerV3 Car() => (GameManager.instance ? GameManager.instance.Car : null)?.CarController ?? throw new KeyNotFoundException("no car here");
         try
         {
             switch (w.FirstOrDefault())
@@ -67,14 +68,14 @@ public static class Program
                     Engine.Run(1 / 60f);
                     break;
                 case "steer":
-                    car.CarController.steerInput = F(1);
+                    Car().steerInput = F(1);
                     break;
                 case "direction":
-                    car.CarController.direction = (int)F(1);
+                    Car().direction = (int)F(1);
                     break;
                 case "move":
-                    car.transform.position = new Vector3(F(1), F(2), F(3));
-                    car.transform.rotation = Quaternion.Euler(0, F(4), 0);
+                    Car().transform.position = new Vector3(F(1), F(2), F(3));
+                    Car().transform.rotation = Quaternion.Euler(0, F(4), 0);
                     break;
                 case "room":
                     PhotonNetwork.AddRoom(w[1], int.Parse(w[2]));
@@ -97,13 +98,13 @@ public static class Program
         {
             Console.WriteLine(Usage);
         }
-        catch (NullReferenceException)
+        catch (KeyNotFoundException e)
         {
-            Console.WriteLine(car ? "nothing named " + w[1] + " is shown" : "no car here");
+            Console.WriteLine(e.Message);
         }
     }
 
-    static GameObject Find(string name) => Engine.Find(name) ?? throw new NullReferenceException();
+    static GameObject Find(string name) => Engine.Find(name) ?? throw new KeyNotFoundException("nothing named " + name + " is shown");
 
     static GameObject Make(string name, Transform parent, bool ui = false)
     {
