@@ -135,11 +135,7 @@ namespace UnityEngine
         internal virtual string Describe() => null;
     }
 
-    public class Behaviour : Component
-    {
-    }
-
-    public class MonoBehaviour : Behaviour
+    public class MonoBehaviour : Component
     {
         internal bool awoken, started;
         internal List<Routine> routines = new List<Routine>();

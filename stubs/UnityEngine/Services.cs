@@ -84,7 +84,7 @@ namespace UnityEngine
         public static bool fog;
     }
 
-    public class Camera : Behaviour
+    public class Camera : Component
     {
         public float nearClipPlane = 0.3f;
         internal override string Describe() => $"[near {nearClipPlane}]";
@@ -109,7 +109,7 @@ namespace UnityEngine
     {
     }
 
-    public class AudioSource : Behaviour
+    public class AudioSource : Component
     {
         public AudioClip clip;
         public bool loop, playOnAwake;
