@@ -75,7 +75,7 @@ namespace UnityEngine
             SceneManager.activeSceneChanged?.Invoke(new Scene { name = old }, new Scene { name = name });
         }
 
-        static GameObject Root(GameObject g) => g.transform.parent ? Root(g.transform.parent.gameObject) : g;
+        internal static GameObject Root(GameObject g) => g.transform.parent ? Root(g.transform.parent.gameObject) : g;
 
         internal static GameObject Template(string name)
         {

@@ -67,15 +67,7 @@ namespace UnityEngine
         }
 
         /// <summary>Keeps the object's root through scene loads.</summary>
-        public static void DontDestroyOnLoad(Object o)
-        {
-            Transform t = o is GameObject g ? g.transform : ((Component)o).transform;
-            while (t.parent)
-            {
-                t = t.parent;
-            }
-            t.gameObject.keep = true;
-        }
+        public static void DontDestroyOnLoad(Object o) => Engine.Root(o as GameObject ?? ((Component)o).gameObject).keep = true;
     }
 
     public class GameObject : Object
