@@ -213,13 +213,16 @@ namespace UnityEngine
         static IEnumerable<GameObject> Tree(GameObject g) => g.activeInHierarchy
             ? g.transform.children.SelectMany(t => Tree(t.gameObject)).Prepend(g) : Enumerable.Empty<GameObject>();
 
+        /// <summary>The active objects in draw order: each root's tree, parents before children.</summary>
+        static IEnumerable<GameObject> Drawn() => objects.Where(o => !o.transform.parent).SelectMany(Tree);
+
         /// <summary>
         /// A raycast-target Image that is not a button, drawn later (over g) and not inside g, takes
         /// the pointer.
         /// </summary>
         static bool Blocked(GameObject g)
         {
-            List<GameObject> drawn = objects.Where(o => !o.transform.parent).SelectMany(Tree).ToList();
+            List<GameObject> drawn = Drawn().ToList();
             HashSet<GameObject> inside = Tree(g).ToHashSet();
             return drawn.Skip(drawn.IndexOf(g) + 1).Any(o => !inside.Contains(o) && !o.GetComponent<Button>()
                 && o.GetComponent<Image>() is Image i && i.raycastTarget);
@@ -229,7 +232,7 @@ namespace UnityEngine
         public static string Show()
         {
             var text = new StringBuilder();
-            foreach (GameObject g in objects.Where(o => !o.transform.parent).SelectMany(Tree))
+            foreach (GameObject g in Drawn())
             {
                 int depth = 0;
                 for (Transform t = g.transform.parent; t; t = t.parent)
