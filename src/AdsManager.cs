@@ -28,7 +28,7 @@ public class AdsManager : MonoBehaviour
     const string UnityAdsId = "";
 
     const string AdmobBannerId = "ca-app-pub-XXXXXXXXXXXXXXXX/XXXXXXXXXX";
-    const string AdmobInterId = " ca-app-pub-XXXXXXXXXXXXXXXX/YYYYYYYYYY";
+    const string AdmobInterId = "ca-app-pub-XXXXXXXXXXXXXXXX/YYYYYYYYYY";
 
     const string OneSignalAppId = "";
 
@@ -94,6 +94,10 @@ public class AdsManager : MonoBehaviour
 
     private void CreateInter()
     {
+        if (this.interstitial != null)
+        {
+            this.interstitial.Destroy();
+        }
         this.interstitial = new InterstitialAd(AdmobInterId);
         AdRequest request = new AdRequest.Builder().Build();
         this.interstitial.LoadAd(request);
@@ -101,7 +105,7 @@ public class AdsManager : MonoBehaviour
 
     /// <summary>
     /// A new interstitial is requested after every call, whether or not one was shown, so the next
-    /// call can use a fresh ad.
+    /// call can use a fresh ad; the one it replaces is destroyed.
     /// </summary>
     public void ShowInter()
     {

@@ -135,9 +135,9 @@ public class CarCamera : MonoBehaviour
         // The steering wheel turns three times the steer angle: input 0.5 with steerAngle 40 gives
         // 20, turning the wheel 60 degrees.
         SteerAngle = carScript.steerInput * carScript.steerAngle;
-        // The rest rotation is captured on first use, detected by an all-zero Euler value.
-        if (orgSteeringWheelRot.eulerAngles == Vector3.zero) { orgSteeringWheelRot = _steerTransform.localRotation; }
-        _steerTransform.localRotation = orgSteeringWheelRot * Quaternion.AngleAxis(SteerAngle * 3f, Vector3.up);
+        // The rest rotation is captured on first use.
+        if (orgSteeringWheelRot == null) { orgSteeringWheelRot = _steerTransform.localRotation; }
+        _steerTransform.localRotation = orgSteeringWheelRot.Value * Quaternion.AngleAxis(SteerAngle * 3f, Vector3.up);
         if (isOrbit)
 		{
 			if (!UISmoothRotator.CamRot)
@@ -156,7 +156,7 @@ public class CarCamera : MonoBehaviour
 	[Header("Steer Wheel")]
 	public float SteerAngle;
     public Transform _steerTransform;
-    Quaternion orgSteeringWheelRot;
+    Quaternion? orgSteeringWheelRot;
 
     public void LateUpdate()
 	{

@@ -3,6 +3,7 @@ using System.Collections;
 using UnityEngine.UI;
 using UnityEngine;
 using UnityEngine.SceneManagement;
+using UnityEngine.Events;
 
 /// <summary>
 /// Per-scene driving controller: owns the player car reference, pause state, horn, lights, turn
@@ -195,15 +196,17 @@ public class GameManager : MonoBehaviour {
         signals_source = CreateAudioSource(true, false);
         signals_source.clip = SignalSound;
         FrontLightButton.sprite = FrontLightButton_Normal;
-        // Saves the XP delta on every active-scene change, then moves the baseline so later saves
-        // do not repeat it. The handler is never removed, so handlers from earlier loads stay
-        // attached and keep running.
-        SceneManager.activeSceneChanged += (arg0, scene) =>
+        // Saves the XP delta on the next active-scene change, then moves the baseline so later saves
+        // do not repeat it, and removes itself so handlers from earlier loads do not pile up.
+        UnityAction<Scene, Scene> saveXP = null;
+        saveXP = (arg0, scene) =>
        {
            int xpGained = XP_Int - XP_IntInit;
            XP.AddXP(xpGained);
            XP_IntInit = XP_Int;
+           SceneManager.activeSceneChanged -= saveXP;
        };
+        SceneManager.activeSceneChanged += saveXP;
     }
     public void FrontLightsButton()
     {

@@ -283,7 +283,7 @@ public class MenuManager : MonoBehaviour
                                 XP.AddXP(500);
                                 WatchVideoAdsButton.SetActive(false);
                                 RefreshXP();
-                                PlayerPrefs.SetString("LastVideoWatchDate", DateTime.Now.ToString("dd.MM.yyyy HH.mm.ss"));
+                                PlayerPrefs.SetString("LastVideoWatchDate", DateTime.Now.ToString("dd.MM.yyyy HH.mm.ss", CultureInfo.InvariantCulture));
                             }
                         });
                 }
@@ -331,7 +331,7 @@ public class MenuManager : MonoBehaviour
                         int realRoomCount = PhotonNetwork.countOfRooms;
                         if (realRoomCount > 0)
                         {
-                            for (int i = 0; i < realRoomCount; i++)
+                            for (int i = 0; i < PhotonNetwork.GetRoomList().Length; i++)
                             {
                                 if (PhotonNetwork.GetRoomList()[i].PlayerCount < 20)
                                 {

@@ -150,8 +150,10 @@ public class DrivingTests : Play
     public void J18_InterstitialEvery89SecondsOfUnpausedDriving()
     {
         Game();
+        int held = GoogleMobileAds.Api.InterstitialAd.undestroyed;
         Do("wait 88.5");
         Assert.Equal(2, Logged("interstitial shown"));
+        Assert.Equal(held, GoogleMobileAds.Api.InterstitialAd.undestroyed);
         Do("click Pause", "wait 100", "click Pause", "wait 80");
         Assert.Equal(2, Logged("interstitial shown"));
         Do("wait 10");

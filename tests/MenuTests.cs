@@ -152,6 +152,15 @@ public class MenuTests : Play
     }
 
     [Fact]
+    public void MultiplayerCreatesTheNextRoomWhenTheServerCountsAnUnlistedRoom()
+    {
+        Menu();
+        PhotonNetwork.AddRoom("TruckRoom1", 3, false);
+        Do("click Multiplayer", "wait 0.5");
+        Assert.Equal(1, Logged("joined TruckRoom2 (1 players)"));
+    }
+
+    [Fact]
     public void MultiplayerJoinsTheFirstRoomWithRoom()
     {
         Menu();

@@ -57,6 +57,16 @@ public class SceneTests : Play
     }
 
     [Fact]
+    public void SteeringWheelWithNoRestTiltTurnsByTheSteerOnly()
+    {
+        Menu();
+        Do("click Singleplayer");
+        CarCamera.instance._steerTransform.localRotation = Quaternion.identity;
+        Do("steer 0.5", "wait 1");
+        Assert.Equal(60, Quaternion.Angle(Quaternion.identity, CarCamera.instance._steerTransform.localRotation), 1);
+    }
+
+    [Fact]
     public void J21_MinimapFollowsTheCarFromAbove()
     {
         Game();
@@ -142,8 +152,13 @@ public class SceneTests : Play
     {
         Game();
         FogSeen main = Rig.GetChild(0).gameObject.AddComponent<FogSeen>(), minimap = Find("MiniMapCamera").AddComponent<FogSeen>();
+        RenderSettings.fog = true;
+        GameObject other = new GameObject("OtherCamera");
+        other.AddComponent<Camera>();
+        FogSeen plain = other.AddComponent<FogSeen>();
         Do("wait 0.1");
         Assert.True(main.fog);
         Assert.False(minimap.fog);
+        Assert.True(plain.fog);
     }
 }

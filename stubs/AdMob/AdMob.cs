@@ -1,4 +1,5 @@
-// Stand-in for Google AdMob: a loaded banner shows; an interstitial loads, shows once and is used up.
+// Stand-in for Google AdMob: a loaded banner shows; an interstitial loads for a unit id without blanks,
+// shows once and is used up.
 namespace GoogleMobileAds.Api
 {
     public class AdSize
@@ -36,14 +37,29 @@ namespace GoogleMobileAds.Api
 
     public class InterstitialAd
     {
-        bool loaded;
+        /// <summary>Interstitials made and not yet destroyed, each holding a native ad.</summary>
+        public static int undestroyed;
+
+        readonly string adUnitId;
+        bool loaded, destroyed;
 
         public InterstitialAd(string adUnitId)
         {
+            this.adUnitId = adUnitId;
+            undestroyed++;
         }
 
-        public void LoadAd(AdRequest request) => loaded = true;
+        public void LoadAd(AdRequest request) => loaded = !adUnitId.Contains(' ');
         public bool IsLoaded() => loaded;
+
+        public void Destroy()
+        {
+            if (!destroyed)
+            {
+                destroyed = true;
+                undestroyed--;
+            }
+        }
 
         public void Show()
         {

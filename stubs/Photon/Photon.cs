@@ -19,6 +19,7 @@ public class RoomInfo
 {
     public string Name;
     public int PlayerCount;
+    public bool visible = true;
 }
 
 public class PhotonView : MonoBehaviour
@@ -55,10 +56,11 @@ public static class PhotonNetwork
     public static bool insideLobby => server.insideLobby;
     public static bool inRoom => server.room != null;
     public static int countOfRooms => server.rooms.Count;
-    public static RoomInfo[] GetRoomList() => server.rooms.ToArray();
+    /// <summary>The lobby lists visible rooms only, while the count above takes in every room on the server.</summary>
+    public static RoomInfo[] GetRoomList() => server.rooms.Where(r => r.visible).ToArray();
 
-    /// <summary>The host's part: another player's room in the table.</summary>
-    public static void AddRoom(string name, int players) => server.rooms.Add(new RoomInfo { Name = name, PlayerCount = players });
+    /// <summary>The host's part: another player's room in the table; an invisible one can be joined by name only.</summary>
+    public static void AddRoom(string name, int players, bool visible = true) => server.rooms.Add(new RoomInfo { Name = name, PlayerCount = players, visible = visible });
 
     public static void ConnectUsingSettings(string gameVersion)
     {

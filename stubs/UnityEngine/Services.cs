@@ -215,7 +215,7 @@ namespace UnityEngine.SceneManagement
     /// <summary>A load asked for in a frame happens at that frame's end.</summary>
     public static class SceneManager
     {
-        public static Action<Scene, Scene> activeSceneChanged;
+        public static Events.UnityAction<Scene, Scene> activeSceneChanged;
 
         public static void LoadScene(string sceneName) => LoadSceneAsync(sceneName);
 

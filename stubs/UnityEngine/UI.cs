@@ -27,6 +27,8 @@ namespace UnityEngine.UI
 
 namespace UnityEngine.Events
 {
+    public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
+
     public class UnityEvent
     {
         Action calls;
