@@ -40,10 +40,10 @@ public class AdsManager : MonoBehaviour
         // scenes.
         DontDestroyOnLoad(transform);
 
-        Advertisement.Initialize(string.Empty, false);
+        Advertisement.Initialize(UnityAdsId, false);
         ShowBanner();
         CreateInter();
-        OneSignal.StartInit(string.Empty).HandleNotificationOpened(delegate(OSNotificationOpenedResult a)
+        OneSignal.StartInit(OneSignalAppId).HandleNotificationOpened(delegate(OSNotificationOpenedResult a)
         {
             return;
         }).EndInit();
