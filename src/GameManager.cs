@@ -69,10 +69,10 @@ public class GameManager : MonoBehaviour {
     float adsTimerLength = 89;
     bool isLightOpen = false;
     /// <summary>
-    /// Same colours as 208,43,43 and 86,86,86 opaque; the float casts change nothing.
+    /// The chosen steering mode's button is red, the others grey.
     /// </summary>
-    Color32 Pause_Controll_Active = new Color32((byte)208f, (byte)43f, (byte)43f, (byte)255f);
-    Color32 Pause_Controll_Deactive = new Color32((byte)86f, (byte)86f, (byte)86f, (byte)255f);
+    Color32 Pause_Controll_Active = new Color32(208, 43, 43, 255);
+    Color32 Pause_Controll_Deactive = new Color32(86, 86, 86, 255);
     /// <summary>
     /// Stored steering mode, limited to 0, 1 or 2. Any other stored value is reset to 0 and written
     /// back, so later reads agree.
@@ -145,7 +145,7 @@ public class GameManager : MonoBehaviour {
         
             if (!isMultiplayer)
             {
-                GameObject _g = Instantiate(Resources.Load<GameObject>("Player") as GameObject);
+                GameObject _g = Instantiate(Resources.Load<GameObject>("Player"));
             _g.transform.position = SpawnPos.position;
             _g.transform.rotation = SpawnPos.rotation;
                 // The single-player copy drops its network script so the prefab works offline.

@@ -41,7 +41,7 @@ public class MenuManager : MonoBehaviour
     {
         GameManager.isMultiplayer = true;
         GameObject p = PhotonNetwork.Instantiate("Player", new Vector3(905.442f, 8.09f, 1.696f), Quaternion.identity, 0);
-        p.GetComponent<PhotonView>().RPC("ChangeName", PhotonTargets.All, SystemInfo.deviceUniqueIdentifier.ToString());
+        p.GetComponent<PhotonView>().RPC("ChangeName", PhotonTargets.All, SystemInfo.deviceUniqueIdentifier);
         UnityEngine.SceneManagement.SceneManager.LoadScene("Game");
     }
     /// <summary>
