@@ -59,7 +59,7 @@ public class GameManager : MonoBehaviour {
     int XP_IntInit = 0;
     int XP_Int = 0;
     public RCC_UIController GasButton;
-    float xpTime1 = 0;
+    float xpTime = 0;
     //ADS
     float adsTimer = 0;
     /// <summary>
@@ -258,11 +258,11 @@ public class GameManager : MonoBehaviour {
         // is dropped on reset, so 3.02 s of holding gives 1 XP and 0 carries over.
         if (GasButton.pressing)
         {
-            xpTime1 += Time.deltaTime;
-            if (xpTime1 > 3)
+            xpTime += Time.deltaTime;
+            if (xpTime > 3)
             {
                 XP_Int += 1;
-                xpTime1 = 0;
+                xpTime = 0;
                 RefreshXPText();
             }
         }

@@ -364,22 +364,22 @@ public class MenuManager : MonoBehaviour
     /// </summary>
     IEnumerator OpenOrCloseDialog(DialogType _type, string Title, bool isOpen)
     {
-        float _speed = 0.15f;
+        float _duration = 0.15f;
         if (isOpen)
         {
             SetActiveDialog(_type, true);
             Dialogs_Title.text = Title;
             Dialogs_Obstacle.raycastTarget = true;
-            Vector3 targetPos1 = new Vector3(0, Dialogs_Root.localPosition.y, Dialogs_Root.localPosition.z);
-            yield return MoveOverSeconds(Dialogs_Root.transform, targetPos1, _speed);
-            yield return MoveOverSecondsImageFill(Dialogs_Body, 1, _speed);
+            Vector3 targetPos = new Vector3(0, Dialogs_Root.localPosition.y, Dialogs_Root.localPosition.z);
+            yield return MoveOverSeconds(Dialogs_Root.transform, targetPos, _duration);
+            yield return MoveOverSecondsImageFill(Dialogs_Body, 1, _duration);
         }
         else
         {
-            yield return MoveOverSecondsImageFill(Dialogs_Body, 0, _speed);
+            yield return MoveOverSecondsImageFill(Dialogs_Body, 0, _duration);
             SetActiveDialog(_type, false);
-            Vector3 targetPos1 = new Vector3(-1800, Dialogs_Root.localPosition.y, Dialogs_Root.localPosition.z);
-            yield return MoveOverSeconds(Dialogs_Root.transform, targetPos1, _speed);
+            Vector3 targetPos = new Vector3(-1800, Dialogs_Root.localPosition.y, Dialogs_Root.localPosition.z);
+            yield return MoveOverSeconds(Dialogs_Root.transform, targetPos, _duration);
             Dialogs_Obstacle.raycastTarget = false;
         }
         DialogIE = null;
@@ -415,18 +415,17 @@ public class MenuManager : MonoBehaviour
     }
     IEnumerator MoveOverSecondsImageFill(Image _image, float _target, float timeToMove)
     {
-        float currentPos = _image.fillAmount;
+        float currentFill = _image.fillAmount;
         float t = 0f;
         while (t < 1)
         {
             t += Time.deltaTime / timeToMove;
-            _image.fillAmount = Mathf.Lerp(currentPos, _target, t);
+            _image.fillAmount = Mathf.Lerp(currentFill, _target, t);
             yield return null;
         }
     }
     void RefreshXP()
     {
-        int _r = XP.GetXP();
-        XPText.text = _r + " XP";
+        XPText.text = XP.GetXP() + " XP";
     }
 }
