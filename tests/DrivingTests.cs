@@ -4,7 +4,7 @@ using Xunit;
 public class DrivingTests : Play
 {
     [Fact]
-    public void J9_GameStartPlacesTheOfflineCarAndHandsItOver()
+    public void GameStartPlacesTheOfflineCarAndHandsItOver()
     {
         Menu("XP\t7");
         Do("click Singleplayer");
@@ -28,7 +28,7 @@ public class DrivingTests : Play
     [InlineData("Control0", 0, false, true)]
     [InlineData("Control1", 1, false, false)]
     [InlineData("Control2", 2, true, false)]
-    public void J10_SteeringModeMarksTheChoiceAndSetsTheFlags(string button, int mode, bool accelerometer, bool wheel)
+    public void SteeringModeMarksTheChoiceAndSetsTheFlags(string button, int mode, bool accelerometer, bool wheel)
     {
         Game();
         Do("click Pause", "click " + button);
@@ -50,7 +50,7 @@ public class DrivingTests : Play
     }
 
     [Fact]
-    public void J11_PauseStopsAndRestartsTimeOffline()
+    public void PauseStopsAndRestartsTimeOffline()
     {
         Game();
         Do("key Escape");
@@ -67,7 +67,7 @@ public class DrivingTests : Play
     [InlineData(1, "quit")]
     [InlineData(2, "click Pause_Restart", "wait 1", "hold Gas 3.1", "click Pause", "click Pause_MainMenu", "wait 1",
         "click Singleplayer", "wait 1", "click Pause", "click Pause_MainMenu", "wait 1", "quit")]
-    public void J12_SessionXPIsSavedOnceHoweverTheSessionEnds(int total, params string[] end)
+    public void SessionXPIsSavedOnceHoweverTheSessionEnds(int total, params string[] end)
     {
         Game("XP\t5");
         Do("hold Gas 3.1", "click Pause");
@@ -76,7 +76,7 @@ public class DrivingTests : Play
     }
 
     [Fact]
-    public void J13_FrontLightsToggleLampsAndSprite()
+    public void FrontLightsToggleLampsAndSprite()
     {
         Game();
         Do("click FrontLights");
@@ -88,7 +88,7 @@ public class DrivingTests : Play
     }
 
     [Fact]
-    public void J14_SignalsBlinkSwitchOverAndStop()
+    public void SignalsBlinkSwitchOverAndStop()
     {
         Game();
         Do("click LeftSignal");
@@ -114,7 +114,7 @@ public class DrivingTests : Play
     }
 
     [Fact]
-    public void J15_HornPlaysWhileHeld()
+    public void HornPlaysWhileHeld()
     {
         Game();
         Engine.Press(Find("Horn"));
@@ -129,7 +129,7 @@ public class DrivingTests : Play
     [InlineData(2.9, 0)]
     [InlineData(3.02, 1)]
     [InlineData(7, 2)]
-    public void J16_GasGivesOneXPForEachStretchOverThreeSeconds(float seconds, int xp)
+    public void GasGivesOneXPForEachStretchOverThreeSeconds(float seconds, int xp)
     {
         Game();
         Do($"hold Gas {seconds}");
@@ -137,7 +137,7 @@ public class DrivingTests : Play
     }
 
     [Fact]
-    public void J17_BackLightsOnInReverse()
+    public void BackLightsOnInReverse()
     {
         Game();
         Do("direction -1", "wait 0.1");
@@ -147,7 +147,7 @@ public class DrivingTests : Play
     }
 
     [Fact]
-    public void J18_InterstitialEvery89SecondsOfUnpausedDriving()
+    public void InterstitialEvery89SecondsOfUnpausedDriving()
     {
         Game();
         int held = GoogleMobileAds.Api.InterstitialAd.undestroyed;

@@ -8,7 +8,7 @@ using Xunit;
 public class MenuTests : Play
 {
     [Fact]
-    public void J1_MenuStartShowsXPJoinsLobbyUnlocksAchievementsAndCountsTheDownloadOnce()
+    public void MenuStartShowsXPJoinsLobbyUnlocksAchievementsAndCountsTheDownloadOnce()
     {
         AppSystem.downloads.Clear();
         Menu("XP\t1200");
@@ -26,7 +26,7 @@ public class MenuTests : Play
     }
 
     [Fact]
-    public void J1_DownloadEventIsSentAgainAtTheNextStartUntilItSucceeds()
+    public void DownloadEventIsSentAgainAtTheNextStartUntilItSucceeds()
     {
         server.Stop();
         Menu();
@@ -38,7 +38,7 @@ public class MenuTests : Play
     }
 
     [Fact]
-    public void J2_AboutSlidesInBlocksClicksBehindAndSlidesOut()
+    public void AboutSlidesInBlocksClicksBehindAndSlidesOut()
     {
         Menu();
         Do("click AboutButton", "wait 0.5");
@@ -70,7 +70,7 @@ public class MenuTests : Play
     }
 
     [Fact]
-    public void J3_ExitYesQuits()
+    public void ExitYesQuits()
     {
         Menu();
         Do("click ExitButton", "wait 0.5", "click Exit_Yes");
@@ -78,7 +78,7 @@ public class MenuTests : Play
     }
 
     [Fact]
-    public void J4_FinishedVideoAdds500XPAndHidesTheButtonForAMinute()
+    public void FinishedVideoAdds500XPAndHidesTheButtonForAMinute()
     {
         Menu();
         Do("click AdsButton", "wait 1");
@@ -102,7 +102,7 @@ public class MenuTests : Play
     }
 
     [Fact]
-    public void J5_AchievementsShown()
+    public void AchievementsShown()
     {
         Menu();
         Do("click AchivementButton");
@@ -110,7 +110,7 @@ public class MenuTests : Play
     }
 
     [Fact]
-    public void J6_RankReportsXPAndShowsTheBoard()
+    public void RankReportsXPAndShowsTheBoard()
     {
         Menu("XP\t42");
         Do("click RankButton");
@@ -130,7 +130,7 @@ public class MenuTests : Play
     }
 
     [Fact]
-    public void J7_SingleplayerShowsLoadingAndLoadsGameOffline()
+    public void SingleplayerShowsLoadingAndLoadsGameOffline()
     {
         Menu();
         GameManager.isMultiplayer = true;
@@ -142,7 +142,7 @@ public class MenuTests : Play
     }
 
     [Fact]
-    public void J8_MultiplayerCreatesTheNextRoomWhenAllAreFullAndTakesTheNamedCarIntoGame()
+    public void MultiplayerCreatesTheNextRoomWhenAllAreFullAndTakesTheNamedCarIntoGame()
     {
         Menu();
         Do("room TruckRoom1 20", "click Multiplayer", "wait 0.5");

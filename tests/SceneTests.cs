@@ -8,7 +8,7 @@ public class SceneTests : Play
     static Transform Rig => CarCamera.instance.transform;
 
     [Fact]
-    public void J19_OrbitCameraFollowsBehindAndDragOrbitsWithPitchClamped()
+    public void OrbitCameraFollowsBehindAndDragOrbitsWithPitchClamped()
     {
         Game();
         Do("move 0 0 0 0", "wait 4");
@@ -37,7 +37,7 @@ public class SceneTests : Play
     }
 
     [Fact]
-    public void J20_CameraCyclesViewsAndTheWheelTurnsThreeTimesTheSteerAngle()
+    public void CameraCyclesViewsAndTheWheelTurnsThreeTimesTheSteerAngle()
     {
         Game();
         Camera view = Rig.GetChild(0).GetComponent<Camera>();
@@ -67,7 +67,7 @@ public class SceneTests : Play
     }
 
     [Fact]
-    public void J21_MinimapFollowsTheCarFromAbove()
+    public void MinimapFollowsTheCarFromAbove()
     {
         Game();
         Do("move 100 3 50 0", "wait 0.1");
@@ -75,7 +75,7 @@ public class SceneTests : Play
     }
 
     [Fact]
-    public void J22_OptimizerKeepsNearSceneryOnAndFarSceneryOff()
+    public void OptimizerKeepsNearSceneryOnAndFarSceneryOff()
     {
         Game();
         Assert.True(Shown("Tree") && !Shown("Barn") && !Shown("Tower"));
@@ -84,7 +84,7 @@ public class SceneTests : Play
     }
 
     [Fact]
-    public void J23_OnlineCarLivesIntoGameIsHandedOverAndGoesWithTheRoom()
+    public void OnlineCarLivesIntoGameIsHandedOverAndGoesWithTheRoom()
     {
         Menu();
         Do("click Multiplayer");
@@ -109,7 +109,7 @@ public class SceneTests : Play
     }
 
     [Fact]
-    public void J24_ButtonGrowsWhilePressed()
+    public void ButtonGrowsWhilePressed()
     {
         Menu();
         Engine.Press(Find("RankButton"));
@@ -119,7 +119,7 @@ public class SceneTests : Play
     }
 
     [Fact]
-    public void J25_MenuPiecesSwingSpinAndCircle()
+    public void MenuPiecesSwingSpinAndCircle()
     {
         Menu();
         MenuManager.instance.Loading.SetActive(true);
@@ -148,7 +148,7 @@ public class SceneTests : Play
     }
 
     [Fact]
-    public void J26_EachCameraRendersWithItsOwnFogFlag()
+    public void EachCameraRendersWithItsOwnFogFlag()
     {
         Game();
         FogSeen main = Rig.GetChild(0).gameObject.AddComponent<FogSeen>(), minimap = Find("MiniMapCamera").AddComponent<FogSeen>();
