@@ -331,11 +331,12 @@ public class MenuManager : MonoBehaviour
                         int realRoomCount = PhotonNetwork.countOfRooms;
                         if (realRoomCount > 0)
                         {
-                            for (int i = 0; i < PhotonNetwork.GetRoomList().Length; i++)
+                            RoomInfo[] rooms = PhotonNetwork.GetRoomList();
+                            for (int i = 0; i < rooms.Length; i++)
                             {
-                                if (PhotonNetwork.GetRoomList()[i].PlayerCount < 20)
+                                if (rooms[i].PlayerCount < 20)
                                 {
-                                    PhotonNetwork.JoinRoom(PhotonNetwork.GetRoomList()[i].Name);
+                                    PhotonNetwork.JoinRoom(rooms[i].Name);
                                     return;
                                 }
                             }
