@@ -41,7 +41,7 @@ namespace GoogleMobileAds.Api
         public static int undestroyed;
 
         readonly string adUnitId;
-        bool loaded, destroyed;
+        bool loaded;
 
         public InterstitialAd(string adUnitId)
         {
@@ -52,14 +52,7 @@ namespace GoogleMobileAds.Api
         public void LoadAd(AdRequest request) => loaded = !adUnitId.Contains(' ');
         public bool IsLoaded() => loaded;
 
-        public void Destroy()
-        {
-            if (!destroyed)
-            {
-                destroyed = true;
-                undestroyed--;
-            }
-        }
+        public void Destroy() => undestroyed--;
 
         public void Show()
         {
